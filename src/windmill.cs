@@ -247,9 +247,6 @@ namespace WindmillEngine
 
         public bool DrawSpriteA(int animID, int _x, int _y, int _layer, float _r, float scale, int Color)
         {
-            _layer = 1;
-            _r = 0;
-            scale = 1;
             return _DrawSpriteA(animID, _x, _y, _layer, _r, scale, Color);
         }
 
@@ -311,14 +308,14 @@ namespace WindmillEngine
             return _MouseRBPress();
         }
 
-        public void MouseMoveX()
+        public int MouseMoveX()
         {
-            _MouseMoveX();
+            return _MouseMoveX();
         }
 
-        public void MouseMoveY()
+        public int MouseMoveY()
         {
-            _MouseMoveY();
+            return _MouseMoveY();
         }
 
         public int GetMouseX()
@@ -412,9 +409,9 @@ namespace WindmillEngine
             _SoundRestore(_ID);
         }
 
-        public void GetSoundState(ulong _ID)
+        public bool GetSoundState(ulong _ID)
         {
-            _GetSoundState(_ID);
+            return _GetSoundState(_ID);
         }
 
         //Develop Help

@@ -122,8 +122,10 @@ namespace WindmillEngine.Tests
                 draw();
                 wm.ResetAnimation(id);
                 draw();
-            }).Where(l => l.StartsWith("_DrawSpriteA")).Select(l => string.Join(" ", l.Split(' ')[2..4])).ToArray();
-            Assert.Equal(new[] { "0 0", "0 1", "0 2", "0 0", "1 0", "1 1", "1 0", "1 0" }, frames);
+            }).Where(l => l.StartsWith("_DrawSpriteA")).ToArray();
+            Assert.Equal($"_DrawSpriteA {id} 0 0 5 6 2 0.5 1.5 FFFF0000", frames[0]);
+            Assert.Equal(new[] { "0 0", "0 1", "0 2", "0 0", "1 0", "1 1", "1 0", "1 0" },
+                frames.Select(l => string.Join(" ", l.Split(' ')[2..4])));
             Assert.False(wm.DrawSpriteA(id + 1000, 5, 6, 2, 0f, 1f, red));
         }
 
@@ -156,6 +158,8 @@ namespace WindmillEngine.Tests
             Assert.False(wm.MouseRBPress());
             Assert.Equal(100, wm.GetMouseX());
             Assert.Equal(200, wm.GetMouseY());
+            Assert.Equal(5, wm.MouseMoveX());
+            Assert.Equal(-3, wm.MouseMoveY());
             Assert.Equal(2, wm.RollingMouse());
             wm.Work();
             Assert.Equal(0, wm.KeysCheck());
@@ -169,20 +173,20 @@ namespace WindmillEngine.Tests
             ulong second = wm.SoundPlayEx("mill.ogg", 0.5f, 10, 0, 1, 100, false, 1, 0, true, 20);
             Assert.NotEqual(first, second);
             Assert.True(first > uint.MaxValue && second > uint.MaxValue);
-            string[] lines = Logged(() =>
-            {
-                wm.SoundPause(first);
-                wm.SoundRestore(first);
-                wm.SoundsPause();
-                wm.SoundsRestore();
-                wm.SoundStop(first);
-                wm.SoundsStop();
-            });
-            Assert.Equal(new[]
-            {
-                "_SoundPause " + first, "_SoundRestore " + first, "_SoundsPause", "_SoundsRestore",
-                "_SoundStop " + first, "_SoundsStop",
-            }, lines);
+            wm.SoundPause(first);
+            Assert.False(wm.GetSoundState(first));
+            Assert.True(wm.GetSoundState(second));
+            wm.SoundRestore(first);
+            Assert.True(wm.GetSoundState(first));
+            wm.SoundsPause();
+            Assert.False(wm.GetSoundState(first) || wm.GetSoundState(second));
+            wm.SoundsRestore();
+            Assert.True(wm.GetSoundState(first) && wm.GetSoundState(second));
+            wm.SoundStop(first);
+            Assert.False(wm.GetSoundState(first));
+            Assert.True(wm.GetSoundState(second));
+            wm.SoundsStop();
+            Assert.False(wm.GetSoundState(second));
         }
 
         [Fact]
