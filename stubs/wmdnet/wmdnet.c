@@ -30,7 +30,7 @@ static struct
 
 static struct
 {
-    int frames[MAX_SEQS], seqCount, seq, frame, speed;
+    int frames[MAX_SEQS], seq, frame, speed;
 } anims[MAX_ANIMS + 1];
 static int animCount;
 
@@ -200,29 +200,41 @@ void _DrawSpriteF(const uint16_t *fileName, int x, int y, int left, int top, int
 }
 
 /* Animations */
-int _CreateAnimationEx(const uint16_t *fileName, const int *animDesk, int animNum, int speed,
-                       int frameWidth, int frameWPSize, int frameHPSize, int layer)
+static int newAnimation(const int *frames, int count, int speed)
 {
     int id = ++animCount, i;
-    put("_CreateAnimationEx");
-    text(fileName);
-    put(" ");
-    for (i = 0; i < animNum && i < MAX_SEQS; i++)
+    for (i = 0; i < count && i < MAX_SEQS; i++)
     {
-        anims[id].frames[i] = animDesk[i];
-        put(i ? ",%d" : "%d", animDesk[i]);
+        anims[id].frames[i] = frames[i];
     }
-    anims[id].seqCount = i;
     anims[id].speed = speed;
-    put(" %d %d %d %d %d %d = %d", animNum, speed, frameWidth, frameWPSize, frameHPSize, layer, id);
-    end();
     return id;
 }
 
 int _CreateAnimation(const uint16_t *fileName, int totalFrame, int speed, int frameWidth,
                      int frameWPSize, int frameHPSize, int layer)
 {
-    return _CreateAnimationEx(fileName, &totalFrame, 1, speed, frameWidth, frameWPSize, frameHPSize, layer);
+    int id = newAnimation(&totalFrame, 1, speed);
+    put("_CreateAnimation");
+    text(fileName);
+    put(" %d %d %d %d %d %d = %d", totalFrame, speed, frameWidth, frameWPSize, frameHPSize, layer, id);
+    end();
+    return id;
+}
+
+int _CreateAnimationEx(const uint16_t *fileName, const int *animDesk, int animNum, int speed,
+                       int frameWidth, int frameWPSize, int frameHPSize, int layer)
+{
+    int id = newAnimation(animDesk, animNum, speed), i;
+    put("_CreateAnimationEx");
+    text(fileName);
+    for (i = 0; i < animNum; i++)
+    {
+        put(i ? ",%d" : " %d", animDesk[i]);
+    }
+    put(" %d %d %d %d %d %d = %d", animNum, speed, frameWidth, frameWPSize, frameHPSize, layer, id);
+    end();
+    return id;
 }
 
 int _DrawSpriteA(int animID, int x, int y, int layer, float r, float scale, int color)
