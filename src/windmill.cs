@@ -10,9 +10,8 @@ namespace WindmillEngine
     public class Windmill
     {
         /// <summary>
-        /// Declarations without string parameters leave CharSet at its default; only the
-        /// string-taking imports need CharSet.Unicode. SetLastError lets callers read the native
-        /// error code through Marshal.GetLastWin32Error right after a call.
+        /// Only the string-taking imports need CharSet.Unicode. SetLastError lets callers read the
+        /// native error code through Marshal.GetLastWin32Error right after a call.
         /// </summary>
         [DllImport("wmdnet.dll", SetLastError = true)]
         private static extern void _GraphicsIni(int hWnd, int color);
